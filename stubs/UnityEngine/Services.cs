@@ -32,7 +32,7 @@ namespace UnityEngine
                     values = new Dictionary<string, object>();
                     if (File.Exists(FileName))
                         foreach (var fields in File.ReadAllLines(FileName).Select(l => l.Split('\t')))
-                            values[fields[0]] = fields[1] == "int" ? int.Parse(fields[2], CultureInfo.InvariantCulture) : float.Parse(fields[2], CultureInfo.InvariantCulture);
+                            values[fields[0]] = fields[1] == "int" ? (object)int.Parse(fields[2], CultureInfo.InvariantCulture) : float.Parse(fields[2], CultureInfo.InvariantCulture);
                 }
                 return values;
             }
