@@ -262,7 +262,7 @@ public class GameTests
         StartRound();
         Press(KeyCode.Y);
         var fallers = Engine.Scene.Select(g => g.GetComponent<Faller>()).Where(f => f != null).ToList();
-        Assert.Equal(12, fallers.Select(f => (f.side, f.colnum)).Distinct().Count());
+        Assert.Equal(Enumerable.Range(0, 12).Select(i => (i / 3, i % 3)), fallers.Select(f => (f.side, f.colnum)).OrderBy(p => p));
     }
 
     [Fact]
