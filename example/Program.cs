@@ -47,7 +47,7 @@ void PrintScreen()
     var menu = scene.Menu;
     bool menuShown = menu.GetComponent<Canvas>().enabled;
     Console.WriteLine($"screen {Screen.width}x{Screen.height} | title {(menu.Title.enabled ? "shown" : "hidden")} | menu {(menuShown ? "shown" : "hidden")}");
-    var pointer = menu.transform.GetChild(3);
+    var pointer = menu.transform.Cast<Transform>().First(t => t.name == "Pointer");
     foreach (Transform panel in menu.transform)
     {
         if (!menuShown || panel.localPosition.x != 0 || panel == pointer)

@@ -63,7 +63,7 @@ public class GameTests
 
     Faller Drop(int side, int column)
     {
-        var faller = UnityEngine.Object.Instantiate(scene.FallerPrefab, Vector3.zero, Quaternion.identity);
+        var faller = UnityEngine.Object.Instantiate(scene.FallerPrefab, Vector3.zero, new Quaternion());
         faller.Create(6, false, 3, column, side, -8, 0, scene.Catcher, 4);
         return faller;
     }

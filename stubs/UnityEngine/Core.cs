@@ -39,7 +39,7 @@ namespace UnityEngine
             return copy;
         }
 
-        /// <summary>Takes effect at the end of the frame.</summary>
+        /// <summary>Destroys a GameObject at the end of the frame.</summary>
         public static void Destroy(Object obj)
         {
             if (obj is GameObject g) Engine.doomed.Add(g);

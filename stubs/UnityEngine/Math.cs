@@ -17,14 +17,12 @@ namespace UnityEngine
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
     }
 
     /// <summary>A turn about z only, in degrees: the scripts turn nothing about another axis.</summary>
     public struct Quaternion
     {
         public float z;
-        public static Quaternion identity => new Quaternion();
 
         internal Vector3 Turn(Vector3 v)
         {
