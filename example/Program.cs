@@ -19,7 +19,7 @@ while ((line = Console.ReadLine()) != null)
         if (!char.IsDigit(token[0]))
         {
             var parts = token.Split('*');
-            if (!Enum.TryParse(parts[0], out KeyCode key))
+            if (!Enum.TryParse(parts[0], out KeyCode key) || !Enum.IsDefined(key))
             {
                 Console.WriteLine($"unknown key: {parts[0]}");
                 continue;
