@@ -10,8 +10,6 @@ public class Scene
     public BaseCube Cube;
     public Catcher Catcher;
     public FallerEmitter Emitter;
-    public FallerTester Tester;
-    public TextReader Reader;
     public Faller FallerPrefab;
     public Menu Menu;
 
@@ -63,7 +61,7 @@ public class Scene
         emitter.bgmsrc = emitter.gameObject.AddComponent<AudioSource>();
         emitter.bgmsrc.clip = new AudioClip { name = "Music" };
 
-        var tester = scene.Tester = new GameObject("FallerTester").AddComponent<FallerTester>();
+        var tester = new GameObject("FallerTester").AddComponent<FallerTester>();
         tester.speed = 4;
         tester.fallers_per_side = 3;
         tester.num_sides = 4;
@@ -109,10 +107,10 @@ public class Scene
         menu.CamRotSpeeds = new[] { new Vector3(5, 10, 3), new Vector3(10, 20, 2), new Vector3(20, 35, 1.5f) };
         catcher.Menuscript = menu;
 
-        scene.Reader = new GameObject("TextReader").AddComponent<TextReader>();
-        scene.Reader.camsc = cam;
-        scene.Reader.basesc = cube;
-        scene.Reader.menusc = menu;
+        var reader = new GameObject("TextReader").AddComponent<TextReader>();
+        reader.camsc = cam;
+        reader.basesc = cube;
+        reader.menusc = menu;
         return scene;
     }
 
