@@ -571,7 +571,7 @@ public class Menu : MonoBehaviour
     }
 
     void QuitSelected(){
-        // Ends the process at once without Unity's normal shutdown.
-        System.Diagnostics.Process.GetCurrentProcess().Kill();
+        // Ends the player through Unity's normal shutdown, which saves the prefs.
+        Application.Quit();
     }
 }

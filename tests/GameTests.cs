@@ -238,7 +238,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Quit_EndsTheProgramAtOnce()
+    public void Quit_EndsTheProgramAtOnceAndKeepsThePrefs()
     {
         var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Example.dll"))
         {
@@ -253,7 +253,8 @@ public class GameTests
         string printed = example.StandardOutput.ReadToEnd();
         Assert.True(example.WaitForExit(30000));
         Assert.Single(printed.Split('\n'), l => l.StartsWith("screen"));
-        Assert.False(File.Exists(Path.Combine(start.WorkingDirectory, PlayerPrefs.FileName)));
+        Assert.Equal(0, example.ExitCode);
+        Assert.Contains("MusicVolume", File.ReadAllText(Path.Combine(start.WorkingDirectory, PlayerPrefs.FileName)));
     }
 
     [Fact]

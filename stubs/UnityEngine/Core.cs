@@ -181,6 +181,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> scene = new List<GameObject>();
         internal static readonly HashSet<GameObject> doomed = new HashSet<GameObject>();
+        internal static bool quitting;
         internal static HashSet<KeyCode> held = new HashSet<KeyCode>(), heldBefore = new HashSet<KeyCode>();
         static readonly RenderTexture source = new RenderTexture(), destination = new RenderTexture();
 
@@ -218,6 +219,11 @@ namespace UnityEngine
             }
             doomed.Clear();
             Time.time += FrameTime;
+            if (quitting)
+            {
+                Quit();
+                Environment.Exit(0);
+            }
         }
 
         /// <summary>Clears the scene, time and keys for a new launch; prefs are read again.</summary>

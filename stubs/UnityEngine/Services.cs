@@ -118,6 +118,12 @@ namespace UnityEngine
         }
     }
 
+    public static class Application
+    {
+        /// <summary>The program ends once this frame is done, after the prefs are written.</summary>
+        public static void Quit() => Engine.quitting = true;
+    }
+
     public class ExecuteInEditMode : Attribute { }
 }
 
