@@ -142,6 +142,7 @@ public class ColorSwap : MonoBehaviour {
         rotmaxspeed = 0;
         rotduration = -1;
         baserotduration = -1;
+        rotspeed = 0;
         // Clears the sway so the camera comes back level.
         transform.localEulerAngles = Vector3.zero;
     }

@@ -559,14 +559,13 @@ public class Menu : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets the local position unscaled, while ReposSelector sets a world position multiplied by
-    /// localScale; these agree only when that scale mapping holds.
+    /// Puts the pointer on row 0 at the same scaled world position that ReposSelector uses.
     /// </summary>
     void ResetPointer() {
-        Pointer.transform.localPosition = new Vector3(
-            pos1.x + pointer_pixels.x,
-            pos1.y + pointer_pixels.y,
-            0
+        Pointer.transform.position = new Vector3(
+            (pos1.x + pointer_pixels.x) * transform.localScale.x,
+            (pos1.y + pointer_pixels.y) * transform.localScale.y,
+            transform.position.z
         );
     }
 

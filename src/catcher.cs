@@ -93,7 +93,8 @@ public class Catcher : MonoBehaviour {
         int cubefacing = ((side-BCScript.GetFaceRot())+(4*num_sides))%num_sides;
         // Landing height for the next free level, half a box above the base. With boxsize 0.5 and
         // level 2 it is zbaseland - 1.25.
-        if (zpos > ((-levels[(cubefacing*fps)+num]-0.5f)*boxsize) + zbaseland){
+        // A full column takes no more boxes.
+        if (levels[(cubefacing*fps)+num] < occupied.GetLength(1) && zpos > ((-levels[(cubefacing*fps)+num]-0.5f)*boxsize) + zbaseland){
             occupied[(cubefacing*fps)+num, levels[(cubefacing*fps)+num]] = true;
             box.position = new Vector3(box.localPosition.x, box.localPosition.y, ((-levels[(cubefacing*fps)+num]-0.5f)*boxsize) + zbaseland);
             // Parenting the box to the cube makes it turn with the cube after it lands.
