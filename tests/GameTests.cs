@@ -68,7 +68,7 @@ public class GameTests
         return faller;
     }
 
-    // Jobs 1 to 13 of shared/JOBS.md
+    // What the game does, one test each
 
     [Fact]
     public void Launch_ShowsMainMenuSpinsTheCubeAndWritesDefaults()
@@ -305,7 +305,7 @@ public class GameTests
         Assert.Empty(Landed());
     }
 
-    // The rules the jobs rest on
+    // The rules underneath: landing, clearing, best scores and the emitter settings
 
     [Fact]
     public void Landing_PicksTheColumnThroughTheCubesTurnBothWays()
