@@ -75,7 +75,7 @@ public class Menu : MonoBehaviour
         // Fixed 600x600 windowed at 60 Hz; menu positions below are laid out for this square
         // screen.
         Screen.SetResolution(600, 600, false, 60);
-        transform.position = new Vector3(BaseStart.x, BaseStart.y, BaseStart.z);
+        transform.position = BaseStart;
 
         // Panels are found by exact child name; a missing or renamed child leaves its field null
         // and the first Setup call throws.
